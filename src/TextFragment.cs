@@ -1,0 +1,60 @@
+using System;
+using System.Xml;
+using System.Security.Cryptography;
+
+internal sealed class TextFragment : XmlFragment
+{
+	private string pg;
+	public TextFragment() {}
+	public string GetText()
+	{
+		return pg;
+	}
+	public void SetText(string  value)
+	{
+		pg = value;
+	}
+	public override XmlElement Element()
+	{
+		return null;
+	}
+	/// <summary>
+	/// A text fragment holds no element, so setting one always throws and the getter always returns
+	/// null.
+	/// </summary>
+	public override void Element(XmlElement  value)
+	{
+		throw new CryptographicException(aq.jp(1641262558));
+	}
+	public override bool HasElement()
+	{
+		bool returnValue = false;
+		// Null and empty text both count as no content.
+		if (pg != null && pg != System.String.Empty)
+		{
+			returnValue = true;
+		}
+		return returnValue;
+	}
+	public override void FromXml(XmlElement x) 
+	{ 
+		if (x == null) 
+		{
+			throw new ArgumentNullException(aq.jp(1641250879));
+		}
+		XmlNamespaceManager nsMgr = new XmlNamespaceManager(x.OwnerDocument.NameTable);
+		nsMgr.AddNamespace(aq.jp(1641250830), aq.jp(1641250816));
+		XmlNodeList nl = x.SelectNodes(aq.jp(1641262111), nsMgr);
+		// Only the first match is read; any further matches are ignored.
+		pg = ((XmlElement) nl.Item(0)).InnerText;
+	}
+	public override XmlElement ToXml() 
+	{
+		XmlDocument d = new XmlDocument();
+		XmlElement rv = d.CreateElement(aq.jp(1641262161), aq.jp(1641250816));
+		XmlElement temp = d.CreateElement(aq.jp(1641262470), aq.jp(1641250816));
+		temp.InnerText = pg;
+		rv.AppendChild(d.ImportNode(temp, true));
+		return rv;
+	}
+}
