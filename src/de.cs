@@ -1,0 +1,8 @@
+internal sealed class de
+{
+	private string pm;
+	public de(string value)
+	{
+		pm = value;
+	}
+}
