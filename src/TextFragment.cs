@@ -45,8 +45,11 @@ internal sealed class TextFragment : XmlFragment
 		XmlNamespaceManager nsMgr = new XmlNamespaceManager(x.OwnerDocument.NameTable);
 		nsMgr.AddNamespace(aq.jp(1641250830), aq.jp(1641250816));
 		XmlNodeList nl = x.SelectNodes(aq.jp(1641262111), nsMgr);
-		// Only the first match is read; any further matches are ignored.
-		pg = ((XmlElement) nl.Item(0)).InnerText;
+		// Only the first match is read; any further matches are ignored, and with none the text stays.
+		if (nl.Count != 0)
+		{
+			pg = ((XmlElement) nl.Item(0)).InnerText;
+		}
 	}
 	public override XmlElement ToXml() 
 	{

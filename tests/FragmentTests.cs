@@ -44,6 +44,8 @@ public class FragmentTests
 
 		Assert.Throws<CryptographicException>(() => t.Element(Element("<q/>")));
 		Assert.Throws<ArgumentNullException>(() => t.FromXml(null));
+		t.FromXml(Element("<q/>"));
+		Assert.Equal("abc", t.GetText());
 	}
 
 	[Fact]
