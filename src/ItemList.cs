@@ -8,21 +8,21 @@ using System.Collections;
 internal sealed class ItemList : ArrayList
 {
 	public ItemList() {}
-	public de GetAt(int index) 
+	public Item GetAt(int index) 
 	{ 
-		return (de) base[index];
+		return (Item) base[index];
 	}
-	public void SetAt(int index, de value) 
+	public void SetAt(int index, Item value) 
 	{ 
 		base[index] = value;
 	}
-	public de AppendItem(de value) 
+	public Item AppendItem(Item value) 
 	{ 
 		base.Add(value);
 		return value;
 	}
-	public de AppendNew(string value) 
+	public Item AppendNew(string value) 
 	{ 
-		return AppendItem(new de(value));
+		return AppendItem(new Item(value));
 	}
 }

@@ -5,7 +5,7 @@ using System.Security.Cryptography.Xml;
 
 internal sealed class ObjectFragment : XmlFragment
 {
-	private bu pi;
+	private InnerElement pi;
 	private string pj;
 	/// <summary>
 	/// Begins with a fresh inner object; SetInner may still replace it with null, which HasElement
@@ -13,13 +13,13 @@ internal sealed class ObjectFragment : XmlFragment
 	/// </summary>
 	public ObjectFragment() 
 	{
-		pi = new bu();
+		pi = new InnerElement();
 	}
-	public bu GetInner()
+	public InnerElement GetInner()
 	{
 		return pi;
 	}
-	public void SetInner(bu  value)
+	public void SetInner(InnerElement  value)
 	{
 		pi = value;
 	}
@@ -46,7 +46,7 @@ internal sealed class ObjectFragment : XmlFragment
 		{
 			returnValue = true;
 		}
-		if (pi != null && pi.uq())
+		if (pi != null && pi.HasElement())
 		{
 			returnValue = true;
 		}
@@ -65,8 +65,8 @@ internal sealed class ObjectFragment : XmlFragment
 		// clearing it.
 		if (nl.Count != 0)
 		{
-			pi = new bu();
-			pi.ln((XmlElement) nl.Item(0));
+			pi = new InnerElement();
+			pi.FromXml((XmlElement) nl.Item(0));
 		}
 		nl = element.SelectNodes(aq.jp(1641262390), nsMgr);
 		if (nl.Count != 0)
@@ -81,9 +81,9 @@ internal sealed class ObjectFragment : XmlFragment
 		XmlElement aEncapsulatedOCSPValue = d.CreateElement(aq.jp(1641261806), aq.jp(1641250816));
 		// Inner content comes before the identifier text; parts without content are left out,
 		// possibly leaving the wrapper empty.
-		if (pi != null && pi.uq())
+		if (pi != null && pi.HasElement())
 		{
-			aEncapsulatedOCSPValue.AppendChild(d.ImportNode(pi.ur(), true));
+			aEncapsulatedOCSPValue.AppendChild(d.ImportNode(pi.Element(), true));
 		}
 		if (!string.IsNullOrEmpty(pj))
 		{

@@ -56,8 +56,8 @@ public class FragmentTests
 		Assert.False(o.ToXml().FirstChild.HasChildNodes);
 
 		XmlElement q = Element("<q a=\"1\"/>");
-		bu inner = new bu();
-		inner.ln(q);
+		InnerElement inner = new InnerElement();
+		inner.FromXml(q);
 		o.SetInner(inner);
 		Assert.True(o.HasElement());
 		o.SetTextValue("id");
@@ -83,7 +83,7 @@ public class FragmentTests
 		Assert.False(f.HasElement());
 
 		ItemList items = new ItemList();
-		de e = items.AppendNew("v");
+		Item e = items.AppendNew("v");
 		Assert.Same(e, items.GetAt(0));
 		items.Add("other");
 		Assert.Throws<InvalidCastException>(() => items.GetAt(1));

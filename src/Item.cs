@@ -1,0 +1,8 @@
+internal sealed class Item
+{
+	private string value;
+	public Item(string value)
+	{
+		this.value = value;
+	}
+}

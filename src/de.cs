@@ -1,8 +1,0 @@
-internal sealed class de
-{
-	private string pm;
-	public de(string value)
-	{
-		pm = value;
-	}
-}
