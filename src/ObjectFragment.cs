@@ -5,31 +5,31 @@ using System.Security.Cryptography.Xml;
 
 internal sealed class ObjectFragment : XmlFragment
 {
-	private InnerElement pi;
-	private string pj;
+	private InnerElement inner;
+	private string textValue;
 	/// <summary>
 	/// Begins with a fresh inner object; SetInner may still replace it with null, which HasElement
 	/// and ToXml tolerate.
 	/// </summary>
 	public ObjectFragment() 
 	{
-		pi = new InnerElement();
+		inner = new InnerElement();
 	}
 	public InnerElement GetInner()
 	{
-		return pi;
+		return inner;
 	}
 	public void SetInner(InnerElement  value)
 	{
-		pi = value;
+		inner = value;
 	}
 	public string GetTextValue()
 	{
-		return pj;
+		return textValue;
 	}
 	public void SetTextValue(string  value)
 	{
-		pj = value;
+		textValue = value;
 	}
 	public override XmlElement Element()
 	{
@@ -42,11 +42,11 @@ internal sealed class ObjectFragment : XmlFragment
 	public override bool HasElement()
 	{
 		bool returnValue = false;
-		if (!string.IsNullOrEmpty(pj))
+		if (!string.IsNullOrEmpty(textValue))
 		{
 			returnValue = true;
 		}
-		if (pi != null && pi.HasElement())
+		if (inner != null && inner.HasElement())
 		{
 			returnValue = true;
 		}
@@ -65,13 +65,13 @@ internal sealed class ObjectFragment : XmlFragment
 		// clearing it.
 		if (nl.Count != 0)
 		{
-			pi = new InnerElement();
-			pi.FromXml((XmlElement) nl.Item(0));
+			inner = new InnerElement();
+			inner.FromXml((XmlElement) nl.Item(0));
 		}
 		nl = element.SelectNodes(aq.jp(1641262390), nsMgr);
 		if (nl.Count != 0)
 		{
-			pj = nl.Item(0).InnerText;
+			textValue = nl.Item(0).InnerText;
 		}
 	}
 	public override XmlElement ToXml() 
@@ -81,14 +81,14 @@ internal sealed class ObjectFragment : XmlFragment
 		XmlElement aEncapsulatedOCSPValue = d.CreateElement(aq.jp(1641261806), aq.jp(1641250816));
 		// Inner content comes before the identifier text; parts without content are left out,
 		// possibly leaving the wrapper empty.
-		if (pi != null && pi.HasElement())
+		if (inner != null && inner.HasElement())
 		{
-			aEncapsulatedOCSPValue.AppendChild(d.ImportNode(pi.Element(), true));
+			aEncapsulatedOCSPValue.AppendChild(d.ImportNode(inner.Element(), true));
 		}
-		if (!string.IsNullOrEmpty(pj))
+		if (!string.IsNullOrEmpty(textValue))
 		{
 			XmlElement OCSPIdentifier = d.CreateElement(aq.jp(1641261819), aq.jp(1641250816));
-			OCSPIdentifier.InnerText = pj;
+			OCSPIdentifier.InnerText = textValue;
 			aEncapsulatedOCSPValue.AppendChild(OCSPIdentifier);
 		}
 		rv.AppendChild(d.ImportNode(aEncapsulatedOCSPValue, true));

@@ -4,15 +4,15 @@ using System.Security.Cryptography;
 
 internal sealed class TextFragment : XmlFragment
 {
-	private string pg;
+	private string text;
 	public TextFragment() {}
 	public string GetText()
 	{
-		return pg;
+		return text;
 	}
 	public void SetText(string  value)
 	{
-		pg = value;
+		text = value;
 	}
 	public override XmlElement Element()
 	{
@@ -30,7 +30,7 @@ internal sealed class TextFragment : XmlFragment
 	{
 		bool returnValue = false;
 		// Null and empty text both count as no content.
-		if (pg != null && pg != System.String.Empty)
+		if (text != null && text != System.String.Empty)
 		{
 			returnValue = true;
 		}
@@ -48,7 +48,7 @@ internal sealed class TextFragment : XmlFragment
 		// Only the first match is read; any further matches are ignored, and with none the text stays.
 		if (nl.Count != 0)
 		{
-			pg = ((XmlElement) nl.Item(0)).InnerText;
+			text = ((XmlElement) nl.Item(0)).InnerText;
 		}
 	}
 	public override XmlElement ToXml() 
@@ -56,7 +56,7 @@ internal sealed class TextFragment : XmlFragment
 		XmlDocument d = new XmlDocument();
 		XmlElement rv = d.CreateElement(aq.jp(1641262161), aq.jp(1641250816));
 		XmlElement temp = d.CreateElement(aq.jp(1641262470), aq.jp(1641250816));
-		temp.InnerText = pg;
+		temp.InnerText = text;
 		rv.AppendChild(d.ImportNode(temp, true));
 		return rv;
 	}

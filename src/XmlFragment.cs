@@ -3,20 +3,20 @@ using System.Security.Cryptography;
 
 internal class XmlFragment
 {
-	private XmlElement pa;
+	private XmlElement element;
 	public XmlFragment() {}
 	public virtual XmlElement Element()
 	{
-		return pa;
+		return element;
 	}
 	public virtual void Element(XmlElement  value)
 	{
-		pa = value;
+		element = value;
 	}
 	public virtual bool HasElement()
 	{
 		bool returnValue = false;
-		if (pa != null)
+		if (element != null)
 		{
 			returnValue = true;
 		}
@@ -24,7 +24,7 @@ internal class XmlFragment
 	}
 	public virtual void FromXml(XmlElement element) 
 	{ 
-		pa = element;
+		this.element = element;
 	}
 	/// <summary>
 	/// Always returns a fresh wrapper in its own document; the held element is deep-copied by
@@ -34,9 +34,9 @@ internal class XmlFragment
 	{
 		XmlDocument d = new XmlDocument();
 		XmlElement rv = d.CreateElement(aq.jp(1641262161), aq.jp(1641250816));
-		if (pa != null) 
+		if (element != null) 
 		{
-			rv.AppendChild(d.ImportNode(pa, true));
+			rv.AppendChild(d.ImportNode(element, true));
 		}
 		return rv;
 	}
