@@ -36,19 +36,19 @@ internal sealed class TextFragment : XmlFragment
 		}
 		return returnValue;
 	}
-	public override void FromXml(XmlElement x) 
+	public override void FromXml(XmlElement element) 
 	{ 
-		if (x == null) 
+		if (element == null) 
 		{
 			throw new ArgumentNullException(aq.jp(1641250879));
 		}
-		XmlNamespaceManager nsMgr = new XmlNamespaceManager(x.OwnerDocument.NameTable);
+		XmlNamespaceManager nsMgr = new XmlNamespaceManager(element.OwnerDocument.NameTable);
 		nsMgr.AddNamespace(aq.jp(1641250830), aq.jp(1641250816));
-		XmlNodeList nl = x.SelectNodes(aq.jp(1641262111), nsMgr);
+		XmlNodeList nl = element.SelectNodes(aq.jp(1641262111), nsMgr);
 		// Only the first match is read; any further matches are ignored, and with none the text stays.
 		if (nl.Count != 0)
 		{
-			text = ((XmlElement) nl.Item(0)).InnerText;
+			text = nl.Item(0).InnerText;
 		}
 	}
 	public override XmlElement ToXml() 
