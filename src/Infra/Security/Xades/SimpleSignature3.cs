@@ -52,20 +52,20 @@ namespace Infra.Security.Xades
             // Calc signedProperties digest
             XmlReader signedProperties = XDocument.Parse(filledTemplate, LoadOptions.None).XPathSelectElement(aq.js(-21789041)).CreateReader();
             signedProperties.MoveToContent();
-            string signedProperties2 = signedProperties.ReadOuterXml();
+            string signedPropertiesXml = signedProperties.ReadOuterXml();
             
             // This digest has to be in place before SignedInfo is read below, so that it is
             // covered by the signature.
-            string withPropertiesDigest = filledTemplate.Replace(aq.js(-21789020), ComputeSha256Digest(signedProperties2, true));
+            string withPropertiesDigest = filledTemplate.Replace(aq.js(-21789020), ComputeSha256Digest(signedPropertiesXml, true));
 
             // Calc SignedInfo digest
             XmlReader signedInfo = XDocument.Parse(withPropertiesDigest, LoadOptions.None).XPathSelectElement(aq.js(-21788980)).CreateReader();
             signedInfo.MoveToContent();
-            string signedInfo2 = signedInfo.ReadOuterXml();
+            string signedInfoXml = signedInfo.ReadOuterXml();
             
             // The signature value is computed over the SignedInfo text read above. The certificate
             // is substituted afterwards, so it is not part of those bytes.
-            return XDocument.Parse(withPropertiesDigest.Replace(aq.js(-21788953), ComputeSignatureValue(signedInfo2, certificate))
+            return XDocument.Parse(withPropertiesDigest.Replace(aq.js(-21788953), ComputeSignatureValue(signedInfoXml, certificate))
                                       .Replace(aq.js(-21789412), Convert.ToBase64String(certificate.GetRawCertData())), LoadOptions.None).FirstNode.ToString(SaveOptions.DisableFormatting);
         }
 
